@@ -28,7 +28,7 @@ namespace SpearSlug
     public static class PlayerExtension
     {
         // 创建一个条件弱表来存储每个玩家的扩展数据，避免内存泄漏
-        static readonly ConditionalWeakTable<Player, PlayerEx> cwt = new ConditionalWeakTable<Player, PlayerEx>();
+        static readonly ConditionalWeakTable<Player, PlayerEx> cwt = Hooks.PlayerHooks.PlayerData;
         
         // 为Player类型添加扩展方法SpearSlug，返回对应的PlayerEx实例
         public static PlayerEx SpearSlug(this Player player) => cwt.GetValue(player, _ => new PlayerEx(player));

@@ -1,5 +1,4 @@
 using MonoMod.RuntimeDetour;
-using SpearSlug.PlayerClass;
 using System;
 using System.Reflection;
 
