@@ -30,6 +30,7 @@ public abstract class GameTest
     protected GameTest()
     {
         Input.held.Clear();
+        PlayerGraphics.customColors = false;
         foreach (var option in new[] { ModOptions.needleFeed, ModOptions.duelWield, ModOptions.apexPreditor, ModOptions.enableSlugpups }) option.Value = false;
     }
 
