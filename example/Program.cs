@@ -25,7 +25,7 @@ while (player.grasps.All(g => g == null) && frame < 200)
 {
     game.Update();
     frame++;
-    if (frame % 10 == 0) Console.WriteLine($"frame {frame}: spear grown to {player.SpearSlug().spearProg:0.00}");
+    if (frame % 10 == 0 && player.grasps[0] == null) Console.WriteLine($"frame {frame}: spear grown to {player.SpearSlug().spearProg:0.00}");
 }
 Input.held.Remove(KeyCode.Q);
 game.Update();

@@ -100,7 +100,6 @@ namespace MonoMod.Cil
     public class ILContext
     {
         public delegate void Manipulator(ILContext il);
-        public readonly MethodDefinition Method;
         public readonly List<Instruction> Instrs;
         internal readonly List<Instruction> original;
         internal readonly Dictionary<Instruction, CodeInstruction> added = new();
@@ -108,7 +107,6 @@ namespace MonoMod.Cil
 
         public ILContext(MethodDefinition method)
         {
-            Method = method;
             original = method.Body.Instructions.ToList();
             Instrs = original.ToList();
         }
