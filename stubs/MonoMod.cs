@@ -45,13 +45,21 @@ namespace MonoMod.RuntimeDetour
             return Invoke(hooks[i], [Orig(origType, a => Call(hooks, i - 1, body, a)), .. args]);
         }
 
-        // A delegate of the orig type whose arguments go on to the next in line.
+        // Makes a delegate of the orig type whose arguments go on to the next in line; built once a type.
+        static readonly Dictionary<Type, Func<Func<object[], object>, Delegate>> origMakers = new();
+
         static Delegate Orig(Type type, Func<object[], object> next)
         {
-            MethodInfo invoke = type.GetMethod("Invoke");
-            var ps = invoke.GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
-            Expression call = Expression.Invoke(Expression.Constant(next), Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object)))));
-            return Expression.Lambda(type, invoke.ReturnType == typeof(void) ? call : Expression.Convert(call, invoke.ReturnType), ps).Compile();
+            if (!origMakers.TryGetValue(type, out var make))
+            {
+                MethodInfo invoke = type.GetMethod("Invoke");
+                var ps = invoke.GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+                var nextParam = Expression.Parameter(typeof(Func<object[], object>));
+                Expression call = Expression.Invoke(nextParam, Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object)))));
+                var orig = Expression.Lambda(type, invoke.ReturnType == typeof(void) ? call : Expression.Convert(call, invoke.ReturnType), ps);
+                origMakers[type] = make = Expression.Lambda<Func<Func<object[], object>, Delegate>>(orig, nextParam).Compile();
+            }
+            return make(next);
         }
 
         static object Invoke(Delegate d, object[] args)
@@ -125,7 +133,7 @@ namespace MonoMod.Cil
             var instrs = context.Instrs;
             for (int i = index; i + predicates.Length <= instrs.Count; i++)
             {
-                if (predicates.Where((match, k) => match(instrs[i + k])).Count() < predicates.Length) continue;
+                if (!Enumerable.Range(0, predicates.Length).All(k => predicates[k](instrs[i + k]))) continue;
                 index = moveType == MoveType.After ? i + predicates.Length : i;
                 afterLabels = moveType == MoveType.AfterLabel;
                 return true;
