@@ -21,7 +21,7 @@ var game = new RainWorldGame(new SlugcatStats.Name("spearslug"));
 Player player = game.SpawnPlayer();
 Input.held.Add(KeyCode.Q);
 int frame = 0;
-while (player.grasps.All(g => g == null) && frame < 200)
+while (player.grasps[0] == null && frame < 200)
 {
     game.Update();
     frame++;
