@@ -41,13 +41,13 @@ public class CampaignTests : GameTest
         ModOptions.needleFeed.Value = true;
         var game = Story("spearslug");
         Player thrower = game.SpawnPlayer();
-        int MeatAfterHit(Func<AbstractCreature, World, Creature> make, bool onAppendage = false, bool dead = false, bool sticks = true)
+        int MeatAfterHit(Func<AbstractCreature, World, Creature> make, bool onAppendage = false, bool dead = false, bool sticks = true, int meat = 3)
         {
             Spear needle = NewSpear(game);
             needle.Spear_makeNeedle(0, true);
             needle.thrownBy = thrower;
             Creature creature = make(new AbstractCreature(game.world, default, game.GetNewID()), game.world);
-            (creature.State.meatLeft, creature.dead) = (3, dead);
+            (creature.State.meatLeft, creature.dead) = (meat, dead);
             var hit = new SharedPhysics.CollisionResult { obj = creature, chunk = sticks && !onAppendage ? creature.firstChunk : null, onAppendagePos = onAppendage ? new() : null };
             Assert.Equal(sticks, needle.HitSomething(hit, false));
             return creature.State.meatLeft;
@@ -55,6 +55,7 @@ public class CampaignTests : GameTest
 
         Assert.Equal(2, MeatAfterHit((a, w) => new Lizard(a, w)));
         Assert.Equal(2, MeatAfterHit((a, w) => new Vulture(a, w)));
+        Assert.Equal(0, MeatAfterHit((a, w) => new Lizard(a, w), meat: 0));
         Assert.Equal(3, MeatAfterHit((a, w) => new Lizard(a, w), sticks: false));
         Assert.Equal(3, MeatAfterHit((a, w) => new Lizard(a, w), dead: true));
         Assert.Equal(3, MeatAfterHit((a, w) => new GarbageWorm(a, w)));

@@ -47,9 +47,8 @@ namespace SpearSlug.Hooks
                     {
                         return orig.Invoke(self, result, eu);
                     }
-                    // One meat is taken before orig runs. Nothing here stops it from going below
-                    // zero.
-                    thisCreature.State.meatLeft--;
+                    // One meat is taken before orig runs, while any is left.
+                    if (thisCreature.State.meatLeft > 0) thisCreature.State.meatLeft--;
                 }
             }
             return orig.Invoke(self, result, eu);
