@@ -35,12 +35,12 @@ namespace SpearSlug
         // 检查玩家是否为SpearSlug类型（无参数版本）
         public static bool IsSpearSlug(this Player player) => SpearSlug(player).IsSpearSlug;
         // 检查玩家是否为SpearSlug类型，并通过out参数返回对应的PlayerEx实例
-        public static bool IsSpearSlug(this Player player, out PlayerEx Vinki)
+        public static bool IsSpearSlug(this Player player, out PlayerEx ex)
         {
-            // Even a non-SpearSlug player gets a PlayerEx created and cached here, so Vinki is
+            // Even a non-SpearSlug player gets a PlayerEx created and cached here, so ex is
             // never null.
-            Vinki = SpearSlug(player);
-            return Vinki.IsSpearSlug;
+            ex = SpearSlug(player);
+            return ex.IsSpearSlug;
         }
     }
 }

@@ -510,11 +510,11 @@ public class PlayerGraphics : GraphicsModule
         AddToContainer(sl, cam, null);
     }), this, sLeaser, rCam);
 
-    public void AddToContainer(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner) => Hook.Run(MethodBase.GetCurrentMethod(), (Action<PlayerGraphics, RoomCamera.SpriteLeaser, RoomCamera, FContainer>)((_, sl, cam, container) =>
+    public void AddToContainer(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContainer) => Hook.Run(MethodBase.GetCurrentMethod(), (Action<PlayerGraphics, RoomCamera.SpriteLeaser, RoomCamera, FContainer>)((_, sl, cam, container) =>
     {
         container ??= cam.ReturnFContainer("Midground");
         foreach (FSprite sprite in sl.sprites) container.AddChild(sprite);
-    }), this, sLeaser, rCam, newContatiner);
+    }), this, sLeaser, rCam, newContainer);
 
     public void DrawSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos) => Hook.Run(MethodBase.GetCurrentMethod(), (Action<PlayerGraphics, RoomCamera.SpriteLeaser, RoomCamera, float, Vector2>)((_, sl, _, _, cam) =>
     {

@@ -44,8 +44,8 @@ namespace On
         public delegate void hook_DrawSprites(orig_DrawSprites orig, PG self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos);
         public static event hook_DrawSprites DrawSprites { add => Hook.Add(typeof(PG), nameof(DrawSprites), value); remove => Hook.Remove(typeof(PG), nameof(DrawSprites), value); }
 
-        public delegate void orig_AddToContainer(PG self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner);
-        public delegate void hook_AddToContainer(orig_AddToContainer orig, PG self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner);
+        public delegate void orig_AddToContainer(PG self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContainer);
+        public delegate void hook_AddToContainer(orig_AddToContainer orig, PG self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContainer);
         public static event hook_AddToContainer AddToContainer { add => Hook.Add(typeof(PG), nameof(AddToContainer), value); remove => Hook.Remove(typeof(PG), nameof(AddToContainer), value); }
 
         public delegate void orig_Update(PG self);

@@ -97,19 +97,19 @@ namespace SpearSlug.Hooks
             }
         }
 
-        private static void PlayerGraphics_AddToContainer(On.PlayerGraphics.orig_AddToContainer orig, PlayerGraphics self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner)
+        private static void PlayerGraphics_AddToContainer(On.PlayerGraphics.orig_AddToContainer orig, PlayerGraphics self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContainer)
         {
-            orig.Invoke(self, sLeaser, rCam, newContatiner);
+            orig.Invoke(self, sLeaser, rCam, newContainer);
 
             if (PlayerHooks.PlayerData.TryGetValue(self.player, out PlayerEx p))
             {
                 if (p.IsSpearSlug && p.tailinit)
                 {
                     // A null container means the default, which is the midground layer.
-                    if (newContatiner == null) newContatiner = rCam.ReturnFContainer("Midground");
+                    if (newContainer == null) newContainer = rCam.ReturnFContainer("Midground");
                     for (int i = p.startSprite; i < p.endSprite; i++)
                     {
-                        newContatiner.AddChild(sLeaser.sprites[i]);
+                        newContainer.AddChild(sLeaser.sprites[i]);
                         // Placed in front of sprite 0 so the speckles draw over the body.
                         sLeaser.sprites[i].MoveInFrontOfOtherNode(sLeaser.sprites[0]);
                     }
@@ -158,15 +158,15 @@ namespace SpearSlug.Hooks
                         tail.Refresh();
                     }
 
-                    for (int column = 0; column < p.rows; column++)
+                    for (int row = 0; row < p.rows; row++)
                     {
                         // The offset stretches the range, so the last row never reaches 1. With
                         // rows 4 and offset 3 the values are 0, 0.17, 0.33 and 0.5.
-                        float row_prog = InverseLerp(0f, p.rows - 1 + p.offset, column);
+                        float row_prog = InverseLerp(0f, p.rows - 1 + p.offset, row);
                         // The spine position runs from 0.44 to 1.045 of the body. Only the first
                         // part of that range is used.
                         float rad = Lerp(0.4f, 0.95f, Pow(row_prog, 0.8f)) * 1.1f;
-                        PlayerGraphics.PlayerSpineData spearData = self.SpinePosition(rad, timeStacker);
+                        PlayerGraphics.PlayerSpineData spineData = self.SpinePosition(rad, timeStacker);
 
                         // The colour moves from body colour toward the speckle colour, more so
                         // toward the rear rows. Without custom colours it also whitens while the
@@ -178,42 +178,42 @@ namespace SpearSlug.Hooks
                             // Rows alternate by half a step to stagger the speckles. With 3 lines
                             // an odd row gives -1, 0 and 1. An even row gives -0.5, 0.5 and 1.5,
                             // and 1.5 wraps to -0.5.
-                            float perc = (float)(line + (((column % 2) != 0) ? 0f : 0.5f)) / (p.lines - 1);
+                            float perc = (float)(line + (((row % 2) != 0) ? 0f : 0.5f)) / (p.lines - 1);
                             perc = -1 + 2 * perc;
                             if (perc < -1) perc += 2;
                             else if (perc > 1) perc -= 2;
                             // A power below 1 pushes the spots outward toward the edges of the
                             // body.
                             perc = Sign(perc) * Pow(Abs(perc), 0.6f);
-                            Vector2 spotPos = spearData.pos + spearData.perp * spearData.rad * perc;
-                            sLeaser.sprites[p.startSprite + column * p.lines + line].x = spotPos.x - camPos.x;
-                            sLeaser.sprites[p.startSprite + column * p.lines + line].y = spotPos.y - camPos.y;
-                            sLeaser.sprites[p.startSprite + column * p.lines + line].color = remSpearColor;
-                            sLeaser.sprites[p.startSprite + column * p.lines + line].rotation = RWCustom.Custom.VecToDeg(spearData.dir);
+                            Vector2 spotPos = spineData.pos + spineData.perp * spineData.rad * perc;
+                            sLeaser.sprites[p.startSprite + row * p.lines + line].x = spotPos.x - camPos.x;
+                            sLeaser.sprites[p.startSprite + row * p.lines + line].y = spotPos.y - camPos.y;
+                            sLeaser.sprites[p.startSprite + row * p.lines + line].color = remSpearColor;
+                            sLeaser.sprites[p.startSprite + row * p.lines + line].rotation = RWCustom.Custom.VecToDeg(spineData.dir);
                             // Spots near the edge (|perc| above 0.4) narrow to zero width.
-                            sLeaser.sprites[p.startSprite + column * p.lines + line].scaleX = RWCustom.Custom.LerpMap(Mathf.Abs(perc), 0.4f, 1f, 1f, 0f);
-                            sLeaser.sprites[p.startSprite + column * p.lines + line].scaleY = 1f;
+                            sLeaser.sprites[p.startSprite + row * p.lines + line].scaleX = RWCustom.Custom.LerpMap(Mathf.Abs(perc), 0.4f, 1f, 1f, 0f);
+                            sLeaser.sprites[p.startSprite + row * p.lines + line].scaleY = 1f;
                             // The chosen speckle swells up to 3x, and its four neighbours swell up
                             // to 2x.
                             if (p.spearProg > 0.0f)
                             {
-                                if (column == p.spearRow && line == p.spearLine)
+                                if (row == p.spearRow && line == p.spearLine)
                                 {
-                                    sLeaser.sprites[p.startSprite + column * p.lines + line].scaleX *= 1f + (p.spearProg * 2f);
-                                    sLeaser.sprites[p.startSprite + column * p.lines + line].scaleY *= 1f + (p.spearProg * 2f);
+                                    sLeaser.sprites[p.startSprite + row * p.lines + line].scaleX *= 1f + (p.spearProg * 2f);
+                                    sLeaser.sprites[p.startSprite + row * p.lines + line].scaleY *= 1f + (p.spearProg * 2f);
                                 }
-                                else if ((column == p.spearRow + 1 && line == p.spearLine) ||
-                                        (column == p.spearRow - 1 && line == p.spearLine) ||
-                                        (column == p.spearRow && line == p.spearLine + 1) ||
-                                        (column == p.spearRow && line == p.spearLine - 1))
+                                else if ((row == p.spearRow + 1 && line == p.spearLine) ||
+                                        (row == p.spearRow - 1 && line == p.spearLine) ||
+                                        (row == p.spearRow && line == p.spearLine + 1) ||
+                                        (row == p.spearRow && line == p.spearLine - 1))
                                 {
-                                    sLeaser.sprites[p.startSprite + column * p.lines + line].scaleX *= 1 + p.spearProg;
-                                    sLeaser.sprites[p.startSprite + column * p.lines + line].scaleY *= 1 + p.spearProg;
+                                    sLeaser.sprites[p.startSprite + row * p.lines + line].scaleX *= 1 + p.spearProg;
+                                    sLeaser.sprites[p.startSprite + row * p.lines + line].scaleY *= 1 + p.spearProg;
                                 }
                             }
                             // The spear sprite follows the chosen speckle even at zero progress,
                             // when its scaleY is 0.
-                            if (column == p.spearRow && line == p.spearLine)
+                            if (row == p.spearRow && line == p.spearLine)
                             {
                                 sLeaser.sprites[p.startSprite + p.lines * p.rows].x = spotPos.x - camPos.x;
                                 sLeaser.sprites[p.startSprite + p.lines * p.rows].y = spotPos.y - camPos.y;
@@ -229,7 +229,7 @@ namespace SpearSlug.Hooks
                                 {
                                     sLeaser.sprites[p.startSprite + p.lines * p.rows].color = rCam.currentPalette.blackColor;
                                 }
-                                Vector2 perpDir = RWCustom.Custom.PerpendicularVector(spearData.dir);
+                                Vector2 perpDir = RWCustom.Custom.PerpendicularVector(spineData.dir);
                                 // The perpendicular is flipped when it points mostly up, so the
                                 // spear always sticks out downward or sideways.
                                 if (perpDir.normalized.y > 0.35f)

@@ -33,7 +33,7 @@ namespace SpearSlug.Hooks
             orig.Invoke(self, eu);
             // Growing a spear needs the player to stand still: no horizontal input, jump or throw,
             // and less than half submerged. Up is allowed only on beams when MMF is on.
-            bool canMove = self.input[0].x == 0 && !self.input[0].jmp && !self.input[0].thrw && self.mainBodyChunk.submersion < 0.5f && ((self.input[0].y == 0 || (ModManager.MMF && self.input[0].y == 1 && (((self.bodyMode != Player.BodyModeIndex.ClimbingOnBeam || self.animation == Player.AnimationIndex.BeamTip)) || self.animation == Player.AnimationIndex.StandOnBeam))));
+            bool standingStill = self.input[0].x == 0 && !self.input[0].jmp && !self.input[0].thrw && self.mainBodyChunk.submersion < 0.5f && ((self.input[0].y == 0 || (ModManager.MMF && self.input[0].y == 1 && (((self.bodyMode != Player.BodyModeIndex.ClimbingOnBeam || self.animation == Player.AnimationIndex.BeamTip)) || self.animation == Player.AnimationIndex.StandOnBeam))));
             if (PlayerData.TryGetValue(self, out PlayerEx p))
             {
                 if (p.IsSpearSlug)
@@ -54,7 +54,7 @@ namespace SpearSlug.Hooks
                             self.smSpearSoundReady = false;
                         }
                     }
-                    if (canMove)
+                    if (standingStill)
                     {
                         int edibleGrasp = -1;
                         int ammoGrasp = -1;
