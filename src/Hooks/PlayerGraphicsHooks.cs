@@ -87,7 +87,7 @@ namespace SpearSlug.Hooks
 
                 // The last added sprite is the spear. With anchorY 0 it grows out from the speckle
                 // it sits on, and spearType % 3 picks one of three elements.
-                sLeaser.sprites[p.startSprite + p.rows * p.lines] = new FSprite("BioSpear" + ((p.spearType % 3 + 1)).ToString(), true);
+                sLeaser.sprites[p.startSprite + p.rows * p.lines] = new FSprite("BioSpear" + (p.spearType % 3 + 1).ToString(), true);
                 sLeaser.sprites[p.startSprite + p.rows * p.lines].anchorY = 0f;
 
                 // This is set only once the sprites exist, so the AddToContainer call below can
@@ -178,7 +178,7 @@ namespace SpearSlug.Hooks
                             // Rows alternate by half a step to stagger the speckles. With 3 lines
                             // an odd row gives -1, 0 and 1. An even row gives -0.5, 0.5 and 1.5,
                             // and 1.5 wraps to -0.5.
-                            float perc = (float)(line + (((row % 2) != 0) ? 0f : 0.5f)) / (p.lines - 1);
+                            float perc = (line + (((row % 2) != 0) ? 0f : 0.5f)) / (p.lines - 1);
                             perc = -1 + 2 * perc;
                             if (perc < -1) perc += 2;
                             else if (perc > 1) perc -= 2;
@@ -237,8 +237,7 @@ namespace SpearSlug.Hooks
                                     perpDir.y *= -1f;
                                     perpDir.x *= -1f;
                                 }
-                                float projRot = RWCustom.Custom.VecToDeg(perpDir);
-                                sLeaser.sprites[p.startSprite + p.lines * p.rows].rotation = projRot;
+                                sLeaser.sprites[p.startSprite + p.lines * p.rows].rotation = RWCustom.Custom.VecToDeg(perpDir);
                                 // The negative scale flips the sprite to match the anchor. Full
                                 // length is half the sprite's height.
                                 sLeaser.sprites[p.startSprite + p.lines * p.rows].scaleY = -p.spearProg * 0.5f;

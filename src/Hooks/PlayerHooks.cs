@@ -137,7 +137,7 @@ namespace SpearSlug.Hooks
                                 self.room.PlaySound(MoreSlugcatsEnums.MSCSoundID.SM_Spear_Grab, 0f, 1f, 0.5f + UnityEngine.Random.value * 1.5f);
                                 self.smSpearSoundReady = false;
                                 // The effects come from the middle tail segment (index 2 of 4).
-                                UnityEngine.Vector2 tailPos = (self.graphicsModule as PlayerGraphics).tail[(int)((self.graphicsModule as PlayerGraphics).tail.Length / 2)].pos;
+                                UnityEngine.Vector2 tailPos = (self.graphicsModule as PlayerGraphics).tail[(self.graphicsModule as PlayerGraphics).tail.Length / 2].pos;
                                 for (int j = 0; j < 4; j++)
                                 {
                                     UnityEngine.Vector2 dripDir = RWCustom.Custom.DirVec(tailPos, self.bodyChunks[1].pos);

@@ -27,14 +27,12 @@ namespace SpearSlug.Hooks
         {
             // SpearStick is asked with a random chance of 0.55 to 0.62. Creatures that refuse go
             // straight to orig.
-            if (result.obj is Creature && (
-                    result.obj as Creature).SpearStick(self,
+            if (result.obj is Creature thisCreature && thisCreature.SpearStick(self,
                     Mathf.Lerp(0.55f, 0.62f, Random.value),
                     result.chunk,
                     result.onAppendagePos,
                     self.firstChunk.vel))
             {
-                Creature thisCreature = result.obj as Creature;
                 if (ModManager.MSC
                     && self.Spear_NeedleCanFeed()
                     && !thisCreature.dead
@@ -43,7 +41,7 @@ namespace SpearSlug.Hooks
                 {
                     // Hits on a DaddyLongLegs or Vulture appendage, or by a player whose stomach
                     // is full, skip the extra meat change.
-                    if ((thisCreature is DaddyLongLegs && result.onAppendagePos != null) || (thisCreature is Vulture && result.onAppendagePos != null) || (self.thrownBy as Player) != null && (self.thrownBy as Player).FoodInStomach >= (self.thrownBy as Player).MaxFoodInStomach)
+                    if ((thisCreature is DaddyLongLegs && result.onAppendagePos != null) || (thisCreature is Vulture && result.onAppendagePos != null) || self.thrownBy is Player thrower && thrower.FoodInStomach >= thrower.MaxFoodInStomach)
                     {
                         return orig.Invoke(self, result, eu);
                     }
