@@ -165,13 +165,13 @@ namespace SpearSlug.Hooks
                         float row_prog = InverseLerp(0f, p.rows - 1 + p.offset, row);
                         // The spine position runs from 0.44 to 1.045 of the body. Only the first
                         // part of that range is used.
-                        float rad = Lerp(0.4f, 0.95f, Pow(row_prog, 0.8f)) * 1.1f;
-                        PlayerGraphics.PlayerSpineData spineData = self.SpinePosition(rad, timeStacker);
+                        float spinePos = Lerp(0.4f, 0.95f, Pow(row_prog, 0.8f)) * 1.1f;
+                        PlayerGraphics.PlayerSpineData spineData = self.SpinePosition(spinePos, timeStacker);
 
                         // The colour moves from body colour toward the speckle colour, more so
                         // toward the rear rows. Without custom colours it also whitens while the
                         // spear grows.
-                        Color remSpearColor = Color.Lerp(p.bodyColor, (PlayerGraphics.CustomColorsEnabled() || (ModManager.CoopAvailable && self.useJollyColor)) ? p.speckleColor : Color.Lerp(p.speckleColor, Color.white, p.spearProg), 0.2f + (0.8f * Pow(row_prog, 0.5f) + (0.8f - 0.8f * Pow(row_prog, 0.5f)) * p.spearProg));
+                        Color rowColor = Color.Lerp(p.bodyColor, (PlayerGraphics.CustomColorsEnabled() || (ModManager.CoopAvailable && self.useJollyColor)) ? p.speckleColor : Color.Lerp(p.speckleColor, Color.white, p.spearProg), 0.2f + (0.8f * Pow(row_prog, 0.5f) + (0.8f - 0.8f * Pow(row_prog, 0.5f)) * p.spearProg));
 
                         for (int line = 0; line < p.lines; line++)
                         {
@@ -188,7 +188,7 @@ namespace SpearSlug.Hooks
                             Vector2 spotPos = spineData.pos + spineData.perp * spineData.rad * perc;
                             sLeaser.sprites[p.startSprite + row * p.lines + line].x = spotPos.x - camPos.x;
                             sLeaser.sprites[p.startSprite + row * p.lines + line].y = spotPos.y - camPos.y;
-                            sLeaser.sprites[p.startSprite + row * p.lines + line].color = remSpearColor;
+                            sLeaser.sprites[p.startSprite + row * p.lines + line].color = rowColor;
                             sLeaser.sprites[p.startSprite + row * p.lines + line].rotation = RWCustom.Custom.VecToDeg(spineData.dir);
                             // Spots near the edge (|perc| above 0.4) narrow to zero width.
                             sLeaser.sprites[p.startSprite + row * p.lines + line].scaleX = RWCustom.Custom.LerpMap(Mathf.Abs(perc), 0.4f, 1f, 1f, 0f);
@@ -223,7 +223,7 @@ namespace SpearSlug.Hooks
                                 }
                                 else if (ModOptions.needleFeed.Value)
                                 {
-                                    sLeaser.sprites[p.startSprite + p.lines * p.rows].color = remSpearColor;
+                                    sLeaser.sprites[p.startSprite + p.lines * p.rows].color = rowColor;
                                 }
                                 else
                                 {
